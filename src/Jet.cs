@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class Jet : PlayerParts {
+
+	public GameObject fireParticlePrefab;
+    public Vector3 power = Vector3.up;
+
+	protected override void Start () {
+        base.Start();
+        // Flame is shown only between entering and leaving a Water trigger.
+        fireParticlePrefab.SetActive(false);
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        if (inWater)
+        {
+            // Thrust is power turned by the block rotation, applied each frame only while in
+            // water, so it depends on frame rate.
+            rb.AddForce(gameObject.transform.rotation * power);
+        }
+    }
+
+    protected override void OnTriggerEnter(Collider other)
+    {
+        base.OnTriggerEnter(other);
+
+        if (other.CompareTag("Water"))
+        {
+            fireParticlePrefab.SetActive(true);
+        }
+    }
+
+    protected override void OnTriggerExit(Collider other)
+    {
+        base.OnTriggerExit(other);
+
+        if (other.CompareTag("Water"))
+        {
+            fireParticlePrefab.SetActive(false);
+        }
+    }
+}

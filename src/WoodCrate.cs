@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class WoodCrate : MonoBehaviour {
+
+	public int stageNum;
+	public float initAccel;
+	public float maxTorque;
+	public Vector3 startPos;
+
+	private Rigidbody rb;
+
+	void Awake(){
+		// A random angle from 0 to 2π picks the drift direction; sine and cosine make its length
+		// always initAccel.
+		var sign = Random.Range (0.0f, 2.0f*Mathf.PI);
+		rb = GetComponent<Rigidbody> ();
+		// 本体の初期設定
+		rb.MovePosition(startPos);
+		rb.MoveRotation(Quaternion.identity);
+		// 外から漂ってくるように力をくわえる
+		rb.AddForce (Mathf.Sin(sign)*initAccel, Mathf.Cos(sign)*initAccel, 0.0f,ForceMode.Acceleration); 
+		rb.AddTorque(Random.Range (0.0f, maxTorque), Random.Range (0.0f, maxTorque), Random.Range (0.0f, maxTorque));
+
+	}
+
+	void OnEnable(){
+		// Re-runs the setup so a re-enabled crate again starts at startPos with a new push and
+		// spin.
+		Awake ();
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+
+}

@@ -366,6 +366,7 @@ public class MenuManager : MonoBehaviour
         // ボールを上から落とす
         ball[0] = (GameObject)Instantiate(ballPrefab[0], genPosList[0].position, Quaternion.identity);
         ball[1] = (GameObject)Instantiate(ballPrefab[1], genPosList[1].position, Quaternion.identity);
+        Invoke("Replay", 20.0f);
 
         yield return new WaitForSeconds(readySec);
 

@@ -57,6 +57,20 @@ public abstract class Play : IDisposable
     }
 
     /// <summary>
+    /// Plays frames until the condition holds; fails past the limit.
+    /// </summary>
+    protected static int WaitFor(Func<bool> condition, int limit = 2000)
+    {
+        int frames = 0;
+        while (!condition())
+        {
+            Assert.True(++frames <= limit, "condition not met in " + limit + " frames");
+            Engine.Frame();
+        }
+        return frames;
+    }
+
+    /// <summary>
     /// Lays out a scene of the test's own, as a host's scene file would.
     /// </summary>
     protected static void Scene(Action build)

@@ -347,8 +347,9 @@ public class GameController : MonoBehaviour {
                 angle = Mathf.MoveTowardsAngle(angle, targetAngle, 90.0f * (Time.deltaTime * 6.0f));
 
                 // Once a frame moves less than 0.01 degrees the angle snaps to the target and
-                // wheel input is accepted again.
-                if (Mathf.Abs(angle-euler.z)<0.01f)
+                // wheel input is accepted again. The read-back angle lies in 0..360, so the two are
+                // compared as angles: a target of -90 is reached at 270.
+                if (Mathf.Abs(Mathf.DeltaAngle(angle, euler.z))<0.01f)
                 {
                     angle = targetAngle;
                     rotationFlag = false;

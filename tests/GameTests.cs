@@ -28,11 +28,19 @@ public class GameTests : Play
     /// <summary>
     /// The core with a jet under it, turned up by the wheel, launched and placed on the start point.
     /// </summary>
-    static void LaunchJetCraft()
+    static void LaunchJetCraft(bool closeHint = true)
     {
         Run("button ChangeBlockType 1", "mouse 0 -1", "wheel 0.1", "wait 20", "click", "wait 8");
-        Run("button OnPressOkButton", "wait 40", "button OnPressHintPanelCloseButton", "wait 10");
-        Run("mouse 100 -10", "click");
+        Run("button OnPressOkButton", "wait 45");
+        if (closeHint)
+        {
+            PlaceCraft();
+        }
+    }
+
+    static void PlaceCraft()
+    {
+        Run("button OnPressHintPanelCloseButton", "wait 15", "mouse 100 -10", "click");
     }
 
     [Fact]
@@ -167,7 +175,11 @@ public class GameTests : Play
     public void LaunchedCraftFliesIntoTheGoalAndClearsTheStage()
     {
         EnterBuildRoom(1);
-        LaunchJetCraft();
+        LaunchJetCraft(false);
+        Assert.Equal(1f, Scale("HintPanel"));
+        Assert.False(Obj("GeneratePoint(Clone)").activeSelf);
+        PlaceCraft();
+        Assert.Equal(0f, Scale("HintPanel"));
         var craft = Obj("BlockHolder(Clone)");
         Assert.True(craft.activeSelf);
         Assert.Equal(new Vector3(100f, -10f, 0f), craft.transform.position);
@@ -284,6 +296,8 @@ public class GameTests : Play
         Run("button OnPressHelpCloseButton", "wait 20");
         Assert.Equal(0f, Scale("HelpPanel"));
         Assert.Equal(1f, Scale("PartsPanel"));
+        Run("key Escape");
+        Assert.True(Application.quitRequested);
     }
 
     [Fact]

@@ -68,6 +68,7 @@ public class MenuTests : Play
         WaitFor(() => Obj("ClickLabel").activeSelf);
         Run("click", "wait 2");
         Assert.NotNull(Obj("Explosion(Clone)"));
+        Assert.NotEqual(new Vector3(0f, 0f, -20f), Camera.main.transform.position);
         Run("wait 100");
     }
 

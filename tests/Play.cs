@@ -44,6 +44,8 @@ public abstract class Play : IDisposable
         Console.SetOut(console);
         Directory.SetCurrentDirectory(home);
         Directory.Delete(dir, true);
+        // A script's exception is logged and play goes on, as in Unity; none is expected.
+        Assert.DoesNotContain("Exception", Log);
     }
 
     protected string Log => log.ToString();

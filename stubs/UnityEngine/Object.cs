@@ -63,12 +63,6 @@ namespace UnityEngine
             return original is GameObject ? (T)(Object)copy : (T)map[original];
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            Transform t = original is GameObject g ? g.transform : ((Component)(Object)original).transform;
-            return Instantiate(original, t.position, t.rotation);
-        }
-
         /// <summary>
         /// Takes effect at the end of the frame.
         /// </summary>

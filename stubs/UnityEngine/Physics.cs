@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Return, Escape, Space, D, F11 }
+    public enum KeyCode { None, Return, Escape, D, F11 }
 
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
@@ -77,9 +77,6 @@ namespace UnityEngine
     public struct Bounds
     {
         public Vector3 min, max;
-        public Vector3 center => (min + max) * 0.5f;
-        public Vector3 size => max - min;
-
         public bool Intersects(Bounds b)
         {
             return min.x <= b.max.x && b.min.x <= max.x && min.y <= b.max.y && b.min.y <= max.y

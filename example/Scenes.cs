@@ -43,11 +43,20 @@ public static class Scenes
         return Make("Canvas", Vector3.zero).AddComponent<RectTransform>();
     }
 
-    static Text Label(string name, Transform parent, string text, bool active = true)
+    /// <summary>
+    /// A UI object at the centre of the screen.
+    /// </summary>
+    static GameObject Ui(string name, Transform parent, bool active)
     {
         var go = Make(name, new Vector3(640f, 360f, 0f), parent);
         go.AddComponent<RectTransform>();
         go.SetActive(active);
+        return go;
+    }
+
+    static Text Label(string name, Transform parent, string text, bool active = true)
+    {
+        var go = Ui(name, parent, active);
         var label = go.AddComponent<Text>();
         label.text = text;
         return label;
@@ -55,9 +64,7 @@ public static class Scenes
 
     static ScalingFade Panel(string name, Transform parent, bool fadeInOnAwake = false, bool active = true)
     {
-        var go = Make(name, new Vector3(640f, 360f, 0f), parent);
-        go.AddComponent<RectTransform>();
-        go.SetActive(active);
+        var go = Ui(name, parent, active);
         var fade = go.AddComponent<ScalingFade>();
         fade.fadeSec = 0.2f;
         fade.verticalFade = fade.horizontalFade = true;

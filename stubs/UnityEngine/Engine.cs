@@ -187,19 +187,30 @@ namespace UnityEngine
             return !mb.destroyed && mb.enabled && mb.awoken && mb.gameObject.activeInHierarchy;
         }
 
-        static List<MonoBehaviour> Behaviours()
+        /// <summary>
+        /// The scene's objects that are active in the hierarchy, prefabs left out.
+        /// </summary>
+        internal static IEnumerable<GameObject> ActiveObjects()
         {
-            var list = new List<MonoBehaviour>();
             foreach (var go in objects.ToArray())
             {
                 if (go.activeInHierarchy && !go.IsPrefab)
                 {
-                    foreach (var c in go.components)
+                    yield return go;
+                }
+            }
+        }
+
+        static List<MonoBehaviour> Behaviours()
+        {
+            var list = new List<MonoBehaviour>();
+            foreach (var go in ActiveObjects())
+            {
+                foreach (var c in go.components)
+                {
+                    if (c is MonoBehaviour mb && Runs(mb))
                     {
-                        if (c is MonoBehaviour mb && Runs(mb))
-                        {
-                            list.Add(mb);
-                        }
+                        list.Add(mb);
                     }
                 }
             }

@@ -125,14 +125,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            foreach (var c in components)
-            {
-                if (c is T found)
-                {
-                    return found;
-                }
-            }
-            return default(T);
+            return (T)(object)GetComponent(typeof(T));
         }
 
         public T[] GetComponents<T>()
@@ -241,9 +234,9 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             var found = new List<GameObject>();
-            foreach (var go in Engine.objects)
+            foreach (var go in Engine.ActiveObjects())
             {
-                if (go.tag == tag && go.activeInHierarchy && !go.IsPrefab)
+                if (go.tag == tag)
                 {
                     found.Add(go);
                 }

@@ -102,9 +102,9 @@ namespace UnityEngine
         {
             get
             {
-                foreach (var go in Engine.objects)
+                foreach (var go in Engine.ActiveObjects())
                 {
-                    if (go.tag == "MainCamera" && go.activeInHierarchy && !go.IsPrefab)
+                    if (go.tag == "MainCamera")
                     {
                         var cam = go.GetComponent<Camera>();
                         if (cam != null && cam.enabled)
@@ -301,16 +301,13 @@ namespace UnityEngine
         static List<T> All<T>() where T : Component
         {
             var list = new List<T>();
-            foreach (var go in Engine.objects)
+            foreach (var go in Engine.ActiveObjects())
             {
-                if (go.activeInHierarchy && !go.IsPrefab)
+                foreach (var c in go.components)
                 {
-                    foreach (var c in go.components)
+                    if (c is T t && !(c is Collider col && !col.enabled))
                     {
-                        if (c is T t && !(c is Collider col && !col.enabled))
-                        {
-                            list.Add(t);
-                        }
+                        list.Add(t);
                     }
                 }
             }

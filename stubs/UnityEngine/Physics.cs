@@ -425,6 +425,8 @@ namespace UnityEngine
         static void Triggers()
         {
             var colliders = All<Collider>();
+            var bounds = colliders.ConvertAll(c => c.bounds);
+            var bodies = colliders.ConvertAll(c => c.attachedRigidbody);
             var now = new Dictionary<(int, int), (Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -435,12 +437,12 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody ra = bodies[i], rb = bodies[j];
                     if ((ra == null && rb == null) || ra == rb)
                     {
                         continue;
                     }
-                    if (a.bounds.Intersects(b.bounds))
+                    if (bounds[i].Intersects(bounds[j]))
                     {
                         now[(Math.Min(a.id, b.id), Math.Max(a.id, b.id))] = (a, b);
                     }

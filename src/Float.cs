@@ -4,11 +4,11 @@ public class Float : PlayerParts
 {
     public float bouyancy;
 
-    protected override void Update()
+    protected override void FixedUpdate()
     {
-        base.Update();
+        base.FixedUpdate();
         if (!inWater) { return; }
-        // A constant upward force is added each frame, but only while in water.
+        // A constant upward force is added each physics step, but only while in water.
         rb.AddForce(Vector3.up * bouyancy);
     }
 }

@@ -11,13 +11,13 @@ public class Jet : PlayerParts {
         fireParticlePrefab.SetActive(false);
     }
 
-    protected override void Update()
+    protected override void FixedUpdate()
     {
-        base.Update();
+        base.FixedUpdate();
         if (inWater)
         {
-            // Thrust is power turned by the block rotation, applied each frame only while in
-            // water, so it depends on frame rate.
+            // Thrust is power turned by the block rotation, applied each physics step only while
+            // in water.
             rb.AddForce(gameObject.transform.rotation * power);
         }
     }

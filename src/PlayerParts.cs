@@ -17,14 +17,13 @@ public class PlayerParts : MonoBehaviour
         inWater = false;
     }
 
-    protected virtual void Update()
+    protected virtual void FixedUpdate()
     {
         if (!inWater)
         {
             return;
         }
-        // Applied per rendered frame, not per physics step, so the total pull varies with frame
-        // rate.
+        // Applied once per physics step, so the pull does not vary with frame rate.
         rb.AddForce(Vector3.down * gravity, ForceMode.Acceleration);
     }
 

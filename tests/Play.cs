@@ -36,6 +36,7 @@ public abstract class Play : IDisposable
         Console.SetOut(log);
         PlayerPrefs.DeleteAll();
         UnityEngine.Random.InitState(1);
+        Engine.frameRate = 60;
         Host.Setup(dir);
     }
 

@@ -140,5 +140,14 @@ public class ScriptRulesTests : Play
         blasted.transform.position = new Vector3(0f, 50f, 0f);
         Run("wait 2");
         Assert.Equal(1f, blasted.GetComponent<Rigidbody>().velocity.magnitude, 3);
+
+        // At four frames a physics step, the pulls and pushes in a second stay the same.
+        Engine.frameRate = 240;
+        Rigidbody floatBody = floater.GetComponent<Rigidbody>();
+        float partY = partBody.velocity.y, jetY = jetBody.velocity.y, floatY = floatBody.velocity.y;
+        Run("wait 240");
+        Assert.Equal(partY - 9.8f, partBody.velocity.y, 2);
+        Assert.Equal(jetY + 30f - 9.8f, jetBody.velocity.y, 2);
+        Assert.Equal(floatY + 20f - 9.8f, floatBody.velocity.y, 2);
     }
 }

@@ -37,6 +37,11 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
 
         /// <summary>
+        /// Frames a second; the physics steps keep to Time.fixedDeltaTime whatever it is.
+        /// </summary>
+        public static int frameRate = 60;
+
+        /// <summary>
         /// The objects of the scene now loaded, prefabs left out.
         /// </summary>
         public static IEnumerable<GameObject> sceneObjects
@@ -113,8 +118,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: pending Starts, the physics step, Update, due Invokes and coroutines,
-        /// LateUpdate, destroys, then a pending scene load.
+        /// One frame: pending Starts, the physics steps that are due (FixedUpdate, then the step),
+        /// Update, due Invokes and coroutines, LateUpdate, destroys, then a pending scene load.
         /// </summary>
         public static void Frame()
         {
@@ -130,7 +135,18 @@ namespace UnityEngine
                 }
             }
 
-            Physics.Step(Time.deltaTime);
+            while (Time.fixedTimeD + Time.fixedDeltaTime <= Time.timeD + 1e-6)
+            {
+                Time.fixedTimeD += Time.fixedDeltaTime;
+                foreach (var mb in Behaviours())
+                {
+                    if (mb.started && Runs(mb))
+                    {
+                        Call(mb, "FixedUpdate");
+                    }
+                }
+                Physics.Step(Time.fixedDeltaTime);
+            }
 
             foreach (var mb in Behaviours())
             {
@@ -447,11 +463,13 @@ namespace UnityEngine
     public static class Time
     {
         internal static double timeD;
+        internal static double fixedTimeD;
 
         /// <summary>
-        /// Fixed at 1/60 s a frame.
+        /// 1 / Engine.frameRate s a frame.
         /// </summary>
-        public static float deltaTime => 1f / 60f;
+        public static float deltaTime => 1f / Engine.frameRate;
+        public static float fixedDeltaTime => 1f / 60f;
         public static float time => (float)timeD;
     }
 

@@ -282,14 +282,17 @@ namespace UnityEngine
 
         internal static void ResetContacts() { contacts.Clear(); }
 
+        /// <summary>
+        /// Forces gather on the body until the next physics step, each counted over one step.
+        /// </summary>
         internal static Vector3 Momentum(Vector3 v, ForceMode mode, float mass)
         {
             switch (mode)
             {
-                case ForceMode.Acceleration: return v * (mass * Time.deltaTime);
+                case ForceMode.Acceleration: return v * (mass * Time.fixedDeltaTime);
                 case ForceMode.Impulse: return v;
                 case ForceMode.VelocityChange: return v * mass;
-                default: return v * Time.deltaTime;
+                default: return v * Time.fixedDeltaTime;
             }
         }
 

@@ -9,7 +9,7 @@ public class WoodCrate : MonoBehaviour {
 
 	private Rigidbody rb;
 
-	void Awake(){
+	void Initialize(){
 		// A random angle from 0 to 2π picks the drift direction; sine and cosine make its length
 		// always initAccel.
 		var sign = Random.Range (0.0f, 2.0f*Mathf.PI);
@@ -24,9 +24,9 @@ public class WoodCrate : MonoBehaviour {
 	}
 
 	void OnEnable(){
-		// Re-runs the setup so a re-enabled crate again starts at startPos with a new push and
-		// spin.
-		Awake ();
+		// Runs the setup once each time the crate is enabled, the first time included, so a
+		// re-enabled crate again starts at startPos with a new push and spin.
+		Initialize ();
 	}
 	
 	// Update is called once per frame

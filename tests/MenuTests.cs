@@ -85,7 +85,8 @@ public class MenuTests : Play
         Assert.Equal("OUT COURSE [BEGINNER]", Text("StageSelectLabel"));
         Assert.True(Obj("WoodCrate_01").activeInHierarchy && Obj("WoodCrate_10").activeInHierarchy);
         Assert.False(Obj("WoodCrate_12").activeInHierarchy);
-        Assert.NotEqual(Vector3.zero, Obj("WoodCrate_03").GetComponent<Rigidbody>().velocity);
+        // One push of initAccel (3) for one physics step as the crate first wakes, not two.
+        Assert.Equal(3f / 60f, Obj("WoodCrate_03").GetComponent<Rigidbody>().velocity.magnitude, 4);
         Assert.False(Obj("Water").GetComponent<BoxCollider>().enabled);
         Assert.Null(Obj("ClickLabel"));
         Assert.Equal(new Vector3(0f, -40f, -20f), Camera.main.transform.position);

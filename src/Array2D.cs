@@ -34,6 +34,7 @@ public class Array2D
     {
         if (index<0) { return true; }
         if (index>=width*height) { return true; }
+        if (index>=array2d.Length) { return true; }
         return false;
     }
 

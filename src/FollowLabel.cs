@@ -15,10 +15,6 @@ public class FollowLabel : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Zeroes gravity for the whole scene, so every rigidbody stops falling, not just this
-        // object.
-        Physics.gravity = Vector3.zero;
-
         labelRect = CreateUI(objectName); 
         var text = labelRect.gameObject.AddComponent<Text>();
         text.text = labelText;

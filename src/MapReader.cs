@@ -36,10 +36,10 @@ public class MapReader : MonoBehaviour
         index[4] = 2;
         index[5] = 3;
 
-        uv[0] = new Vector2(0, 0);
-        uv[1] = new Vector2(1, 0);
-        uv[2] = new Vector2(1, 1);
-        uv[3] = new Vector2(0, 1);
+        uv[0] = new Vector2(0, 1);
+        uv[1] = new Vector2(1, 1);
+        uv[2] = new Vector2(1, 0);
+        uv[3] = new Vector2(0, 0);
 
         pMesh.vertices = vertex;
         pMesh.triangles = index;
@@ -69,11 +69,11 @@ public class MapReader : MonoBehaviour
         for (int i = 0; i < streamLines.Length; i++) 
         {
             // Field 0 is not read. Field 1 is the direction code and field 2 the speed, parsed
-            // with the current culture.
+            // with a dot decimal whatever the device's culture.
             string[] line = streamLines[i].Split(',');
             StreamData data = new StreamData();
             data.dir = int.Parse(line[1]);
-            data.speed = float.Parse(line[2]);
+            data.speed = float.Parse(line[2], System.Globalization.CultureInfo.InvariantCulture);
             streamDatas.Add(data);
         }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -13,8 +14,11 @@ public class StageFileTests : Play
     {
         string file = Path.Combine(dir, "Resources", "Stage", "stage_005.bytes");
         File.Delete(file);
+        Physics.gravity = new Vector3(0f, -9.81f, 0f);
         Host.Start("StageEditor");
         Run("wait 2", "set StageDataWriter.stageNum 5", "set StageDataWriter.bodyCount 7", "key F11");
+        // The goal's follow label leaves the engine's gravity alone.
+        Assert.Equal(-9.81f, Physics.gravity.y);
         Assert.False(File.Exists(file));
         Run("set StageDataWriter.saveEnable true", "key F11");
         Assert.True(File.Exists(file));
@@ -41,9 +45,30 @@ public class StageFileTests : Play
     [Fact]
     public void MapReaderBuildsTheStageQuadAndDumpsTheTextMap()
     {
-        MapReader.ReadMap(1);
+        // A device whose locale writes decimals with a comma still reads the file's "1.5".
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = " ";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            MapReader.ReadMap(1);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         var stage = Engine.sceneObjects.Last(go => go.name == "Stage");
         Assert.Equal(4, stage.GetComponent<MeshFilter>().mesh.vertices.Length);
         Assert.Contains("width  : 5\nheight : 4\n\n1,2,0,0,1,\n0,0,3,0,2,\n0,0,0,4,0,\n1,1,0,0,5,", Log.Replace("\r", ""));
+
+        // Shrunk below width x height, the cut cells read as out of range.
+        var grid = new Array2D(3, 2);
+        grid.Resize(4);
+        grid.SetValue(2, 1, 7);
+        Assert.Equal(-1, grid.GetValue(2, 1));
+        grid.Dump();
+        Assert.Contains("\n0,0,0,\n0,-1,-1,", Log);
     }
 }

@@ -240,8 +240,9 @@ public class GameController : MonoBehaviour {
             Application.Quit();
         }
 
-        // Replaying the flyover is blocked while one is already running.
-        if(Input.GetKeyDown(KeyCode.D) && !viewFlag)
+        // Replaying the flyover is blocked while one is already running, and while the craft is
+        // out in play mode.
+        if(Input.GetKeyDown(KeyCode.D) && !viewFlag && createFlag)
         {
             SetCameraView();
         }

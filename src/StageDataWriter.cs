@@ -34,12 +34,12 @@ public class StageDataWriter : MonoBehaviour {
 
     public void SaveStageData()
     {
-        // "d3" pads to three digits, so stage 7 writes "stage_007.bytes". FileMode.Create
-        // overwrites an existing file.
+        // "d3" pads to three digits, so stage 7 writes "stage_007.bytes". The data is gathered in
+        // memory and overwrites an existing file only once all of it is written.
         fileName = "stage_" + stageNum.ToString("d3") + ".bytes";
         string path = Application.dataPath + "/Resources/Stage/" + fileName;
-        FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write);
-        BinaryWriter bw = new BinaryWriter(fs);
+        MemoryStream ms = new MemoryStream();
+        BinaryWriter bw = new BinaryWriter(ms);
 
         // ステージナンバー
         bw.Write(stageNum);
@@ -102,7 +102,7 @@ public class StageDataWriter : MonoBehaviour {
         bw.Write((double)goalGos[0].transform.eulerAngles.z);
         
 
-        // Closing the writer also flushes and closes the FileStream.
+        File.WriteAllBytes(path, ms.ToArray());
         bw.Close();
 
         Debug.Log("save complete! : stage" + stageNum);

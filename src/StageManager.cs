@@ -56,7 +56,8 @@ public class StageManager : MonoBehaviour {
 		File.WriteAllBytes (filePath, raw_data);
 
 
-		FileStream fs = new FileStream (filePath, FileMode.Open, FileAccess.Read);
+		// The using declaration closes the file if a read throws (a truncated file, say).
+		using FileStream fs = new FileStream (filePath, FileMode.Open, FileAccess.Read);
 		BinaryReader br = new BinaryReader (fs);
 		int fileStageNum = br.ReadInt32 ();
 		// A mismatch stops loading before any piece counts or objects are set, leaving the new

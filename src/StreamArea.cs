@@ -37,8 +37,8 @@ public class StreamArea : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Called on Awake, OnEnable and again by the loader, so every call rebuilds all arrays and the
-	/// mesh from the current box size and rotation.
+	/// Called on Awake, OnEnable and again by the loader, so every call rebuilds all arrays and a
+	/// new mesh (destroying the one before) from the current box size and rotation.
 	/// </summary>
 	public void Initialize(){
 		var box = GetComponent<BoxCollider> ();
@@ -59,6 +59,9 @@ public class StreamArea : MonoBehaviour {
 
 		mf = GetComponent<MeshFilter>();
 		mr = GetComponent<MeshRenderer>();
+		if (mesh != null) {
+			Destroy (mesh);
+		}
 		mesh = new Mesh();
 		mesh.name = "ActiveParticleMesh";
 

@@ -138,23 +138,11 @@ namespace UnityEngine
             while (Time.fixedTimeD + Time.fixedDeltaTime <= Time.timeD + 1e-6)
             {
                 Time.fixedTimeD += Time.fixedDeltaTime;
-                foreach (var mb in Behaviours())
-                {
-                    if (mb.started && Runs(mb))
-                    {
-                        Call(mb, "FixedUpdate");
-                    }
-                }
+                CallStarted("FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
             }
 
-            foreach (var mb in Behaviours())
-            {
-                if (mb.started && Runs(mb))
-                {
-                    Call(mb, "Update");
-                }
-            }
+            CallStarted("Update");
 
             foreach (var p in invokes.ToArray())
             {
@@ -181,13 +169,7 @@ namespace UnityEngine
                 }
             }
 
-            foreach (var mb in Behaviours())
-            {
-                if (mb.started && Runs(mb))
-                {
-                    Call(mb, "LateUpdate");
-                }
-            }
+            CallStarted("LateUpdate");
 
             Input.EndFrame();
             FlushDestroys();
@@ -195,6 +177,20 @@ namespace UnityEngine
             if (pendingScene != null)
             {
                 LoadScene(pendingScene);
+            }
+        }
+
+        /// <summary>
+        /// Calls the handler on every started behaviour that still runs.
+        /// </summary>
+        static void CallStarted(string name)
+        {
+            foreach (var mb in Behaviours())
+            {
+                if (mb.started && Runs(mb))
+                {
+                    Call(mb, name);
+                }
             }
         }
 

@@ -86,7 +86,7 @@ public class GameController : MonoBehaviour {
     Vector3 goalPt;
     Vector3 genPt;
 
-    GameObject hoge;
+    GameObject viewTarget;
 
     float goalDist;
 
@@ -219,10 +219,10 @@ public class GameController : MonoBehaviour {
         viewFlag = true;
 
         // Empty object the camera follows during the goal-to-start flyover.
-        hoge = new GameObject("hoge");
-        hoge.transform.position = goalPt;
+        viewTarget = new GameObject("ViewTarget");
+        viewTarget.transform.position = goalPt;
         cameraFollow.transform.position = goalPt;
-        cameraFollow.SetTarget(hoge.transform);
+        cameraFollow.SetTarget(viewTarget.transform);
 
         Camera.main.GetComponent<CameraController>().SetView(30f);
 
@@ -249,7 +249,7 @@ public class GameController : MonoBehaviour {
 
         if (viewFlag)
         {
-            Vector3 pos = hoge.transform.position;
+            Vector3 pos = viewTarget.transform.position;
 
             pos = Vector3.MoveTowards(pos, genPt, goalDist * Time.deltaTime * 0.5f);
 
@@ -263,7 +263,7 @@ public class GameController : MonoBehaviour {
                 // covered screen.
                 Invoke("ToInit", 0.5f);
             }
-            hoge.transform.position = pos;
+            viewTarget.transform.position = pos;
 
             // Nothing else runs during the flyover.
             return;
@@ -283,9 +283,7 @@ public class GameController : MonoBehaviour {
             int x = (int)pt.x + upperLimitWidth / 2;
             int y = (int)pt.y + upperLimitHeight / 2;
 
-            // This local shadows the createFlag field, so settability found here never changes the
-            // build/play mode.
-            bool createFlag;
+            bool settable;
             bool cameraMoveFlag = true;
 
             // マウスポインタの座標がリミットを超えていたら
@@ -293,7 +291,7 @@ public class GameController : MonoBehaviour {
                 y < 0 || upperLimitHeight <= y)
             {
                 // 物体が作れないようにする
-                createFlag = false;
+                settable = false;
                 guideBlockMaterial.color = Color.clear;
                 cameraMoveFlag = false;
             }
@@ -304,18 +302,18 @@ public class GameController : MonoBehaviour {
                 {
                     // A non-thruster block is checked with a zero offset; a thruster also checks
                     // the cell its facing points to.
-                    createFlag = remainCount[(int)selectingBlockType] > 0 ? blocksData.CheckSettable(x, y, 0, 0) : false;
+                    settable = remainCount[(int)selectingBlockType] > 0 ? blocksData.CheckSettable(x, y, 0, 0) : false;
                 }
                 else
                 {
                     // The target row for dir gives the offset of the cell the thruster points at,
                     // e.g. Up gives (0, 1).
-                    createFlag = remainCount[(int)selectingBlockType] > 0 ? blocksData.CheckSettable(x, y, target[(int)dir, 0], target[(int)dir, 1]) : false;
+                    settable = remainCount[(int)selectingBlockType] > 0 ? blocksData.CheckSettable(x, y, target[(int)dir, 0], target[(int)dir, 1]) : false;
                 }
 
                 guideBlockHolder.transform.position = pt;
 
-                if (createFlag)
+                if (settable)
                 {
                     guideBlockMaterial.color = settableColor;
                     if (!fireObj.activeSelf)
@@ -361,7 +359,7 @@ public class GameController : MonoBehaviour {
             {
                 // Holding the button keeps placing; blockSettable plus the 0.1 s Invoke limits
                 // this to one block per interval.
-                if (createFlag && Input.GetMouseButton(0))
+                if (settable && Input.GetMouseButton(0))
                 {
                     if (!blockSettable)
                     {
@@ -468,14 +466,14 @@ public class GameController : MonoBehaviour {
         createRoomUI.GetComponent<MessageSender>().SendMessageToAllReceiver("StartFadeOut");
         messagePanel.SetActive(false);
         Sound.PlaySe("button");
-        Invoke("Hoge", 0.5f);
+        Invoke("StartView", 0.5f);
     }
 
     /// <summary>
     /// Runs after the fade-in covers the screen, then replays the goal-to-start flyover, which ends
     /// in ToInit.
     /// </summary>
-    void Hoge()
+    void StartView()
     {
         viewFlag = true;
 
@@ -488,8 +486,8 @@ public class GameController : MonoBehaviour {
 
         Camera.main.GetComponent<CameraController>().SetView(30f);
         cameraFollow.transform.position = goalPt;
-        hoge.transform.position = goalPt;
-        cameraFollow.SetTarget(hoge.transform);
+        viewTarget.transform.position = goalPt;
+        cameraFollow.SetTarget(viewTarget.transform);
     }
 
     void BlockSettable()
@@ -822,7 +820,7 @@ public class GameController : MonoBehaviour {
     /// Starts the fade so it ends as the delay runs out; a fade longer than delay makes the first
     /// wait zero.
     /// </summary>
-    public IEnumerator SceneChange(float delay, string sceneIndex)
+    public IEnumerator SceneChange(float delay, string sceneName)
     {
         float fadeSecond = fadeImage.FadeSecond;
         yield return new WaitForSeconds(delay - fadeSecond);
@@ -831,7 +829,7 @@ public class GameController : MonoBehaviour {
 
         yield return new WaitForSeconds(fadeSecond);
 
-        SceneManager.LoadScene(sceneIndex);
+        SceneManager.LoadScene(sceneName);
     }
 
     public void OnPressMessagePanelCloseButton()

@@ -19,8 +19,8 @@ public class MapReader : MonoBehaviour
         MeshFilter filter = obj.AddComponent<MeshFilter>();
         MeshRenderer renderer = obj.AddComponent<MeshRenderer>();
 
-        Mesh pMesh = new Mesh();
-        pMesh.name = "ActiveParticleMesh";
+        Mesh mesh = new Mesh();
+        mesh.name = "StageMesh";
 
         // Corners run clockwise from the top-left. The triangles 0-1-3 and 1-2-3 share the 1-3
         // diagonal.
@@ -41,11 +41,11 @@ public class MapReader : MonoBehaviour
         uv[2] = new Vector2(1, 0);
         uv[3] = new Vector2(0, 0);
 
-        pMesh.vertices = vertex;
-        pMesh.triangles = index;
-        pMesh.uv = uv;
+        mesh.vertices = vertex;
+        mesh.triangles = index;
+        mesh.uv = uv;
 
-        filter.mesh = pMesh;
+        filter.mesh = mesh;
 
         // "d2" pads to two digits, so stage 3 loads "text/stage_03". If the asset is missing,
         // Resources.Load gives null and the next line throws NullReferenceException.

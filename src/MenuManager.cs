@@ -298,7 +298,7 @@ public class MenuManager : MonoBehaviour
     /// <summary>
     /// Uses the same fade timing as ToSelect and stops the BGM before loading the scene.
     /// </summary>
-    public IEnumerator SceneChange(float delay, string sceneIndex)
+    public IEnumerator SceneChange(float delay, string sceneName)
     {
         float fadeSecond = fadeImage.FadeSecond;
 
@@ -309,7 +309,7 @@ public class MenuManager : MonoBehaviour
         yield return new WaitForSeconds(fadeSecond + sceneChangeDelay);
 
         Sound.StopBgm();
-        UnityEngine.SceneManagement.SceneManager.LoadScene(sceneIndex);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
     }
 
     /// <summary>

@@ -38,8 +38,8 @@ public class PlayerParts : MonoBehaviour
         {
             // A unit impulse in a random direction in the XY plane.
             float r = Random.Range(0, 2 * Mathf.PI);
-            Vector3 adf = new Vector3(Mathf.Sin(r), Mathf.Cos(r), 0);
-            rb.AddForce(adf, ForceMode.Impulse);
+            Vector3 direction = new Vector3(Mathf.Sin(r), Mathf.Cos(r), 0);
+            rb.AddForce(direction, ForceMode.Impulse);
         }
 
     }

@@ -75,8 +75,8 @@ public class StageManager : MonoBehaviour {
 			// stays aligned.
 			bodyCount = jetCount = floatCount = 99;
 		}
-		int lens = br.ReadInt32 ();
-		for (int i = 0; i < lens; i++) {
+		int streamCount = br.ReadInt32 ();
+		for (int i = 0; i < streamCount; i++) {
 			// Each wind area takes five doubles: x, y, z-rotation in degrees, then width and
 			// height of its box.
 			StreamInst (new Vector3 ((float)br.ReadDouble (), (float)br.ReadDouble (), 0.0f),  

@@ -42,12 +42,12 @@ public class StreamArea : MonoBehaviour {
 	/// </summary>
 	public void Initialize(){
 		var box = GetComponent<BoxCollider> ();
-		Vector3 tmp = box.size;
-		width = tmp.x;
-		height = tmp.y;
+		Vector3 size = box.size;
+		width = size.x;
+		height = size.y;
 		// Adding 90 degrees makes rotation 0 blow straight up: cos 90 is 0 and sin 90 is 1, giving
 		// (0, windPower, 0).
-		float radian = (transform.eulerAngles.z + + 90) * Mathf.Deg2Rad;
+		float radian = (transform.eulerAngles.z + 90) * Mathf.Deg2Rad;
 		windDirection = new Vector3 (Mathf.Cos (radian) * windPower, Mathf.Sin (radian) * windPower, 0);
 		center = new Vector3[particleCount];
 		// Each streak is one quad: four vertices and six triangle indices, two triangles sharing

@@ -12,13 +12,13 @@ public class WoodCrate : MonoBehaviour {
 	void Initialize(){
 		// A random angle from 0 to 2π picks the drift direction; sine and cosine make its length
 		// always initAccel.
-		var sign = Random.Range (0.0f, 2.0f*Mathf.PI);
+		var angle = Random.Range (0.0f, 2.0f*Mathf.PI);
 		rb = GetComponent<Rigidbody> ();
 		// 本体の初期設定
 		rb.MovePosition(startPos);
 		rb.MoveRotation(Quaternion.identity);
 		// 外から漂ってくるように力をくわえる
-		rb.AddForce (Mathf.Sin(sign)*initAccel, Mathf.Cos(sign)*initAccel, 0.0f,ForceMode.Acceleration); 
+		rb.AddForce (Mathf.Sin(angle)*initAccel, Mathf.Cos(angle)*initAccel, 0.0f,ForceMode.Acceleration); 
 		rb.AddTorque(Random.Range (0.0f, maxTorque), Random.Range (0.0f, maxTorque), Random.Range (0.0f, maxTorque));
 
 	}

@@ -274,9 +274,9 @@ public class GameTests : Play
         Assert.Equal(30f, Camera.main.fieldOfView);
         Assert.Equal(0f, Scale("PartsPanel"));
         Run("wait 30");
-        float y = Obj("hoge").transform.position.y;
+        float y = Obj("ViewTarget").transform.position.y;
         Run("key D", "button SetCameraView", "wait 40");
-        Assert.True(Obj("hoge").transform.position.y < y);
+        Assert.True(Obj("ViewTarget").transform.position.y < y);
         WaitFor(() => Camera.main.fieldOfView == 12f, 300);
     }
 

@@ -138,8 +138,8 @@ public class GameController : MonoBehaviour {
 
         createFlag = true;
         // One slot per block type, indexed by the BlockType value (Body 0, Jet 1, Float 2).
-        remainCount = new int[3];
-        limitCount = new int[3];
+        remainCount = new int[(int)Constitution.BlockType.TypeCnt];
+        limitCount = new int[(int)Constitution.BlockType.TypeCnt];
 
         blocksData = gameObject.AddComponent<Constitution>();
         blocksData.Initialize(upperLimitWidth, upperLimitHeight, this);
@@ -164,11 +164,9 @@ public class GameController : MonoBehaviour {
 
         guideBlockHolder = new GameObject("GuideBlockHolder");
 
-        int n = 3;
+        guideBlocks = new GameObject[(int)Constitution.BlockType.TypeCnt];
 
-        guideBlocks = new GameObject[n];
-
-        for (int i = 0; i < n; i++)
+        for (int i = 0; i < guideBlocks.Length; i++)
         {
             guideBlocks[i] = Instantiate(guidePrefabs[i], Vector3.zero, Quaternion.identity);
             guideBlocks[i].name = "GuideBlock_" + i;
@@ -181,22 +179,22 @@ public class GameController : MonoBehaviour {
         if (!loadStage)
         {
             // Without stage data every type gets 99 pieces.
-            limitCount[0] = limitCount[1] = limitCount[2] = 99;
+            limitCount[(int)Constitution.BlockType.Body] = limitCount[(int)Constitution.BlockType.Jet] = limitCount[(int)Constitution.BlockType.Float] = 99;
         }
         else
         {
             stageMgr.LoadStage();
             generatePoint = stageMgr.GeneratePoint;
-            limitCount[0] = stageMgr.BodyCount;
-            limitCount[1] = stageMgr.JetCount;
-            limitCount[2] = stageMgr.FloatCount;
+            limitCount[(int)Constitution.BlockType.Body] = stageMgr.BodyCount;
+            limitCount[(int)Constitution.BlockType.Jet] = stageMgr.JetCount;
+            limitCount[(int)Constitution.BlockType.Float] = stageMgr.FloatCount;
         }
 
         ResetBlockCount();
 
-        SetRemainCountLabel(Constitution.BlockType.Body, remainCount[0]);
-        SetRemainCountLabel(Constitution.BlockType.Jet, remainCount[1]);
-        SetRemainCountLabel(Constitution.BlockType.Float, remainCount[2]);
+        SetRemainCountLabel(Constitution.BlockType.Body, remainCount[(int)Constitution.BlockType.Body]);
+        SetRemainCountLabel(Constitution.BlockType.Jet, remainCount[(int)Constitution.BlockType.Jet]);
+        SetRemainCountLabel(Constitution.BlockType.Float, remainCount[(int)Constitution.BlockType.Float]);
 
         // Stage numbers start at 1, so stageNum must lie in 1..list length for these lookups.
         if (messageList[stageNum - 1] != string.Empty)
@@ -402,7 +400,7 @@ public class GameController : MonoBehaviour {
                     {
                         // Wheel up adds 90 degrees and steps dir forward, keeping the guide and
                         // the thruster direction in step.
-                        targetAngle = angle + 360 / 4;
+                        targetAngle = angle + 360 / (int)Dir.dirCnt;
                         dir = (Dir)(((int)dir + 1) % (int)Dir.dirCnt);
 
                         GameObject effect = Instantiate(rotateEffectPrefab[0], guideBlockHolder.transform.position, rotateEffectPrefab[0].transform.rotation);
@@ -411,7 +409,7 @@ public class GameController : MonoBehaviour {
                     }
                     else if (wheel < 0)
                     {
-                        targetAngle = angle - 360 / 4;
+                        targetAngle = angle - 360 / (int)Dir.dirCnt;
                         // Adding dirCnt before the modulo keeps the index non-negative when
                         // stepping back from Right.
                         dir = (Dir)(((int)dir + (int)Dir.dirCnt - 1) % (int)Dir.dirCnt);
@@ -546,9 +544,9 @@ public class GameController : MonoBehaviour {
         cameraFollow.SetTarget(coreBlock.transform);
 
         ResetBlockCount();
-        SetRemainCountLabel(Constitution.BlockType.Body, remainCount[0]);
-        SetRemainCountLabel(Constitution.BlockType.Jet, remainCount[1]);
-        SetRemainCountLabel(Constitution.BlockType.Float, remainCount[2]);
+        SetRemainCountLabel(Constitution.BlockType.Body, remainCount[(int)Constitution.BlockType.Body]);
+        SetRemainCountLabel(Constitution.BlockType.Jet, remainCount[(int)Constitution.BlockType.Jet]);
+        SetRemainCountLabel(Constitution.BlockType.Float, remainCount[(int)Constitution.BlockType.Float]);
     }
     void ResetBlockCount()
     {
@@ -789,7 +787,7 @@ public class GameController : MonoBehaviour {
 
         // Buttons are indexed by BlockType value; the chosen one is widened by
         // selectButtonLeftDiff and the rest reset to zero width.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < (int)Constitution.BlockType.TypeCnt; i++)
         {
             Vector2 size = partsButton[i].sizeDelta;
 

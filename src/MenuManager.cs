@@ -152,7 +152,7 @@ public class MenuManager : MonoBehaviour
                     {
                         Destroy(bigBang);
                     }
-                    bigBang = (GameObject)Instantiate(explosionEffect,
+                    bigBang = Instantiate(explosionEffect,
                        hitData.point, Quaternion.identity);
 
                     Sound.PlaySe("explosion");
@@ -175,9 +175,7 @@ public class MenuManager : MonoBehaviour
                         {
                             Vector3 pos = woodCrateList[i].transform.position - explosionCenter;
 
-                            float power = explosionPower;
-
-                            woodCrateList[i].GetComponent<Rigidbody>().AddForce(Vector3.Normalize(pos) * power, ForceMode.Impulse);
+                            woodCrateList[i].GetComponent<Rigidbody>().AddForce(Vector3.Normalize(pos) * explosionPower, ForceMode.Impulse);
                         }
 
 
@@ -236,7 +234,7 @@ public class MenuManager : MonoBehaviour
             {
                 Destroy(bigBang);
             }
-            bigBang = (GameObject)Instantiate(explosionEffect, genPos, Quaternion.identity);
+            bigBang = Instantiate(explosionEffect, genPos, Quaternion.identity);
 
             titleFlag = false;
         }
@@ -364,8 +362,8 @@ public class MenuManager : MonoBehaviour
         yield return new WaitForSeconds(titleWaitSecond);
 
         // ボールを上から落とす
-        ball[0] = (GameObject)Instantiate(ballPrefab[0], genPosList[0].position, Quaternion.identity);
-        ball[1] = (GameObject)Instantiate(ballPrefab[1], genPosList[1].position, Quaternion.identity);
+        ball[0] = Instantiate(ballPrefab[0], genPosList[0].position, Quaternion.identity);
+        ball[1] = Instantiate(ballPrefab[1], genPosList[1].position, Quaternion.identity);
         Invoke("Replay", 20.0f);
 
         yield return new WaitForSeconds(readySec);
@@ -386,8 +384,8 @@ public class MenuManager : MonoBehaviour
         }
         Destroy(ball[0]);
         Destroy(ball[1]);
-        ball[0] = (GameObject)Instantiate(ballPrefab[0], genPosList[0].position, Quaternion.identity);
-        ball[1] = (GameObject)Instantiate(ballPrefab[1], genPosList[1].position, Quaternion.identity);
+        ball[0] = Instantiate(ballPrefab[0], genPosList[0].position, Quaternion.identity);
+        ball[1] = Instantiate(ballPrefab[1], genPosList[1].position, Quaternion.identity);
 
         Invoke("Replay", 20.0f);
     }

@@ -96,7 +96,7 @@ public class StageManager : MonoBehaviour {
 		
 	// 流れ
 	void StreamInst(Vector3 pos, Quaternion quaternion, Vector3 size){
-		GameObject stream = Instantiate (streamPrefab, pos, quaternion) as GameObject;
+		GameObject stream = Instantiate (streamPrefab, pos, quaternion);
 		BoxCollider col = stream.GetComponent<BoxCollider> ();
 		col.transform.rotation = quaternion;
 		col.size = size;
@@ -107,14 +107,14 @@ public class StageManager : MonoBehaviour {
 
 	// 生成場所
 	void GeneratePointInst(Vector3 pos){
-		generatePoint = Instantiate (generatePointPrefab, pos, Quaternion.identity) as GameObject;
+		generatePoint = Instantiate (generatePointPrefab, pos, Quaternion.identity);
 		generatePoint.transform.position = pos;
 		generatePoint.transform.SetParent (stageHolder.transform);
 	}
 
 	// ゴール
 	void GoalInst(Vector3 pos, Vector3 euler){
-		goalObject = Instantiate (goalPrefab, pos, Quaternion.identity) as GameObject;
+		goalObject = Instantiate (goalPrefab, pos, Quaternion.identity);
 		goalObject.transform.eulerAngles = euler;
 		goalObject.transform.SetParent (stageHolder.transform);
 	}
@@ -123,7 +123,7 @@ public class StageManager : MonoBehaviour {
 	void StageFrameInst(Vector3 pos){
 		// Stage numbers start at 1, so stage 1 uses stageFrames[0]; stageNum 0 or above the array
 		// length fails here.
-		var frame = Instantiate (stageFrames[stageNum-1], pos, Quaternion.identity) as GameObject;
+		var frame = Instantiate (stageFrames[stageNum-1], pos, Quaternion.identity);
 		frame.transform.SetParent (stageHolder.transform);
 	}
 }

@@ -31,10 +31,10 @@ public class CameraController : MonoBehaviour
         float scroll = Input.GetAxis("Mouse ScrollWheel");
 
         //視野を変更  
-        float fl = Camera.main.fieldOfView;
+        float view = Camera.main.fieldOfView;
         // Zoom changes field of view: scroll 0.1 at speed 10 widens it by 1 degree, kept within
         // the limits.
-        Camera.main.fieldOfView = Mathf.Clamp(fl + scroll * scroolSpeed, lowerLomitView, upperLimitView);
+        Camera.main.fieldOfView = Mathf.Clamp(view + scroll * scroolSpeed, lowerLomitView, upperLimitView);
     }
 
     public void SetView(float view)

@@ -273,7 +273,7 @@ public class GameController : MonoBehaviour {
             // Intersects the mouse ray with the z = 0 build plane: t is 1 / -dir.z, so origin +
             // dir * (t * origin.z) lands where z is zero; a ray parallel to the plane makes t
             // infinite.
-            float t = 1f / Vector3.Dot(new Vector3(0f, 0f, -1f), ray.direction);
+            float t = 1f / Vector3.Dot(Vector3.back, ray.direction);
             Vector3 pt = ray.origin + ray.direction * (t * ray.origin.z);
             // Snaps to whole grid units; the grid is centred on world origin, so adding half the
             // limits maps e.g. x = -2 with width 10 to column 3.
